@@ -1,0 +1,254 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Shapes;
+using DBUtility;
+using Lierda.WPFHelper;
+using Newtonsoft.Json;
+using WebHelper;
+using WLTDAL;
+using WLTServer.Command;
+using WLTServer.Core.Helper;
+using WLTServer.Model;
+
+namespace WLTServer.View
+{
+    /// <summary>
+    /// PageAccountSetManagement.xaml 的交互逻辑
+    /// </summary>
+    public partial class PageAccountSetManagement : Page
+    {
+        #region Page_Loaded
+
+        /// <summary>
+        /// Replaced with a new worker on each DoWork call.
+        /// </summary>
+        private BackgroundWorker bgMeet;
+
+        WindowHelper Helper = new WindowHelper();
+
+        public PageAccountSetManagement()
+        {
+            InitializeComponent();
+        }
+
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            IsIISsupported();
+
+            // Licence state only disables add, edit and delete. Visibility was already settled by
+            // the web-server check.
+            if (PublicClass.RegisteredStatus == false)
+            {
+                btnAddAccountSet.IsEnabled = false;
+                btnEditAccountSet.IsEnabled = false;
+                btDelAccountSet.IsEnabled = false;
+            }
+
+        }
+
+        public void IsIISsupported()
+        {
+            // Exact string match. Any other value, including null, collapses the web-server
+            // controls.
+            if (PublicClass.IsIISsupported == "7.0")
+            {
+                spOptVirtualDirectory.Visibility = Visibility.Visible;
+                btnAddVirtualDirectory.Visibility = Visibility.Visible;
+                btnRegisterAccountSet.Visibility = Visibility.Visible;
+            }
+            else
+            {
+                spOptVirtualDirectory.Visibility = Visibility.Collapsed;
+                btnAddVirtualDirectory.Visibility = Visibility.Collapsed;
+                btnRegisterAccountSet.Visibility = Visibility.Collapsed;
+            }
+        }
+
+        #endregion
+
+        //修改
+        private void BtnUpdateAction_Click(object sender, RoutedEventArgs e)
+        {
+            // Expects a selected row. With none, SelectedItem is null and reading SqlDbs throws.
+            var rowselect = (AccountSetModel)dg_VirtualDirectoryData.SelectedItem;
+
+            // Only slots 14 to 22 are filled. string.Concat treats the null slots as empty, so the
+            // result is those nine pieces joined in order, with no separators added here.
+            string[] values = new string[25];
+            values[14] = "SqlServer";
+            values[15] = PublicClass.SqlServer;
+            values[16] = "Database";
+            values[17] = rowselect.SqlDbs;
+            values[18] = "UserID";
+            values[19] = PublicClass.SqlUser;
+            values[20] = "Password";
+            values[21] = PublicClass.SqlPwd;
+            values[22] = "Connect TimeOut";
+            // The connection string is static, so whatever reads it next targets this row's
+            // database.
+            DbHelperSQL.connectionString = string.Concat(values);
+
+            CheckAccountSetVersionAsync(false);
+        }
+        private void CheckAccountSetVersionAsync(bool IsOneClickUpgrade)
+        {
+            DataTable dt = new DataTable();
+            Install helpers = new Install();
+            dt = helpers.GetIISAdminInfo();
+
+            //获取数值
+            string SetNo = "";
+            string Edition = "";
+
+            // Reads every fifth row from row 3 and stops at Count - 3. With 13 rows, i is 3 and
+            // then 8. With fewer than 6 rows nothing is read and SetNo stays empty.
+            for (int i = 3; i <= (dt.Rows.Count - 3); i += 5)
+            {
+                string zze = dt.Rows[i]["Path"].ToString().Trim();
+                // "<DIR>" appends the bare value, while "DIR" wraps it in commas. Any other Path
+                // adds nothing.
+                if (zze == "<DIR>")
+                {
+                    SetNo += dt.Rows[i]["File Version"].ToString().Trim();
+                }
+                else if (zze == "DIR")
+                {
+                    SetNo += "," + dt.Rows[i]["File Version"].ToString().Trim() + ",";
+                }
+            }
+
+            // One-click upgrade skips the comparison and the prompt.
+            if (IsOneClickUpgrade)
+            {
+                CreateAccountSetAsync();
+            }
+            else
+            {
+                string str = string.Empty;
+                //系统+版本
+                Edition = PublicClass.SerVer + "," + PublicClass.SerEdition + ",";
+
+                if (SetNo != Edition)
+                {
+                    string[] arr = new string[6];
+                    arr[0] = PublicClass.SystemName;
+                    arr[1] = "@DATAlT";
+                    arr[2] = Edition;
+                    arr[3] = "@VERSIONMODEL";
+                    arr[4] = SetNo;
+                    arr[5] = "@VERSIONTYPE";
+                    str = string.Concat(arr);
+                }
+                else
+                {
+                    str = "@VERSIONMODEL";
+                }
+
+                // Only OK proceeds; Cancel leaves the data set untouched.
+                if (Lierda.WPFHelper.MessageBox.Show(str, "提示", MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
+                {
+                    CreateAccountSetAsync();
+                }
+            }
+        }
+
+        public void DoWork()
+        {
+            PageAccountSetManagement page = this;
+            bgMeet = new BackgroundWorker();
+            string ReturnValues = string.Empty;
+            bgMeet.WorkerSupportsCancellation = true;
+            bgMeet.DoWork += (s, es) =>
+            {
+                // DoWork runs off the UI thread, so the indicator must be set through the
+                // dispatcher.
+                page.Dispatcher.Invoke(new Action(delegate
+                {
+                    page._busyIndicator.IsBusy = true;
+                }));
+                // Captured by both lambdas. The completed handler reads it only after this
+                // assignment has finished.
+                ReturnValues = page.Helper.DoDosCommand("version");
+            };
+            bgMeet.RunWorkerCompleted += (s, es) =>
+            {
+                page.Dispatcher.Invoke(new Action(delegate
+                {
+                    page._busyIndicator.IsBusy = false;
+                }));
+                string msg = string.Empty;
+                // Output is matched exactly, localised text included. Anything unmatched is shown
+                // as returned.
+                switch (ReturnValues)
+                {
+                    case "Microsoft Windows [版本 10.0.10240]":
+                        msg = "检测到操作系统为：Windows 10（黄金版）无需升级";
+                        break;
+                    case "Microsoft Windows [版本 10.0.14393]":
+                        msg = $"检测到操作系统为：Windows 10 {PublicClass.SystemName} 周年更新{Environment.NewLine}周年更新主要改进：{Environment.NewLine}（1）Win10应用屏幕录制{Environment.NewLine}（2）Windows Hello识别脸部{Environment.NewLine}（3）Cortana支持指纹登陆{Environment.NewLine}（4）Windows Ink{Environment.NewLine}（5）Edge浏览器整合扩展{Environment.NewLine}（6）新版变色龙启动管理器{Environment.NewLine}（7）加速睡眠和唤醒{Environment.NewLine}（8）win10睡眠后wifi依然连接{Environment.NewLine}（9）新版变色龙启动管理器{Environment.NewLine}（10）加速睡眠和唤醒{Environment.NewLine}（11）win10睡眠后wifi依然连接{Environment.NewLine}（12）后台进程睡眠状态进一步优化{Environment.NewLine}（13）最新可视化：更新到WDDM2.3版—提升DX12的效率...{Environment.NewLine}（14）睡眠后进程重新整理，释放内存{Environment.NewLine}（15）Windows 10动态锁定—远离电脑后自动锁定...";
+                        break;
+                    case "Microsoft Windows [版本 5.2.3790]":
+                        msg = $"检测到操作系统为：Windows XP {PublicClass.SystemName} 建议升级";
+                        break;
+                    case "Microsoft Windows [版本 6.0.6001]":
+                        msg = $"检测到操作系统为：Windows Vista {PublicClass.SystemName} 建议升级";
+                        break;
+                    case "Microsoft Windows [版本 6.1.6001]":
+                        msg = $"检测到操作系统为：Windows 7 {PublicClass.SystemName} 建议升级";
+                        break;
+                    case "Microsoft Windows [版本 6.1.7600]":
+                        msg = "检测到操作系统为：Windows 7(黄金版) 建议升级";
+                        break;
+                    case "Microsoft Windows [版本 6.1.7601]":
+                        msg = $"检测到操作系统为：Windows 7 {PublicClass.SystemName} 建议升级";
+                        break;
+                    default:
+                        msg = ReturnValues;
+                        break;
+                }
+                Lierda.WPFHelper.MessageBox.Show(msg, "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+            };
+            bgMeet.RunWorkerAsync();
+        }
+
+        //一键升级 点击事件
+        private void BtnOneClickUpgrade_ClickAsync(object sender, RoutedEventArgs e)
+        {
+            if (Lierda.WPFHelper.MessageBox.Show("建议进行数据备份，是否需要备份？", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Information) == MessageBoxResult.OK)
+            {
+                Install helpers = new Install();
+                if (dg_VirtualDirectoryData.Items.Count > 0)
+                {
+                    // Each pass overwrites the shared SqlDbs, EditionName and connection string
+                    // before the check, so every check runs against its own row.
+                    foreach (AccountSetModel item in dg_VirtualDirectoryData.Items)
+                    {
+                        PublicClass.SqlDbs = item.SqlDbs;
+                        PublicClass.EditionName = item.EditionName;
+                        string[] values = new string[25];
+                        values[14] = "SqlServer";
+                        values[15] = PublicClass.SqlServer;
+                        values[16] = "Database";
+                        values[17] = item.SqlDbs;
+                        values[18] = "UserID";
+                        values[19] = PublicClass.SqlUser;
+                        values[20] = "Password";
+                        values[21] = PublicClass.SqlPwd;
+                        values[22] = "Connect TimeOut";
+                        DbHelperSQL.connectionString = string.Concat(values);
+                        CheckAccountSetVersionAsync(true);
+                    }
+                }
+                else
+                {
+                    MessageBoxResult result = Lierda.WPFHelper.MessageBox.Show("请先安装账套~", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Information);
+                }
+            }
+        }
+    }
+}
