@@ -6,6 +6,7 @@ using WLTServer.Command;
 using WLTServer.Core.Helper;
 using DBUtility;
 using Lierda.WPFHelper;
+using Registration;
 
 namespace WLTServer
 {
@@ -25,10 +26,11 @@ namespace WLTServer
             System.Diagnostics.Trace.Listeners.Add(new SimpleLogTraceListener(LogHelper.FilePath, LogHelper.KeepDays));
 
             //判断IIS服务是否运行
-            Core.Helper.PublicClass.IsIISsupported = ConfigManager.Configuration.AppSettings.Settings["IsIISsupported"].Value.ToBool();
+            Core.Helper.PublicClass.IsIISsupported = ConfigManager.Configuration.AppSettings.Settings["IsIISsupported"].Value;
             // Set before the try block because both the service path below and FirstInstance
             // compare against RunAddress.
             Core.Helper.PublicClass.RunAddress  = Service.WLTServer.FileServerHelper.RunAddress();
+            FirstInstance();
             try
             {
                 #region 判断Windows服务是否运行
@@ -69,6 +71,28 @@ namespace WLTServer
 
             //要执行服务器的源代码   
             InitRegisterFileClass();
+        }
+
+        /// <summary>
+        /// 读取配置，设置程序数据库，向注册服务器取注册状态
+        /// </summary>
+        private void InitRegisterFileClass()
+        {
+            var settings = ConfigManager.Configuration.AppSettings.Settings;
+            PublicClass.SystemName = settings["SystemName"].Value;
+            PublicClass.port = settings["port"].Value;
+            PublicClass.SqlServer = settings["SqlServer"].Value;
+            PublicClass.SqlUser = settings["SqlUser"].Value;
+            PublicClass.SqlPwd = settings["SqlPwd"].Value;
+            PublicClass.SerVer = settings["SerVer"].Value;
+            PublicClass.SerEdition = settings["SerEdition"].Value;
+            PublicClass.ProductName = settings["ProductName"].Value;
+            PublicClass.WindowMinimizing = settings["WindowMinimizing"].Value.ToBool();
+            DbHelperSQLite.connectionString = DbHelperSQLite.GetConnectionString("WebAdm", PublicClass.RunAddress);
+
+            string registeredStatusType;
+            PublicClass.RegisteredStatus = RegistrationServer.Query(PublicClass.ProductName, out registeredStatusType);
+            PublicClass.RegisteredStatusType = registeredStatusType;
         }
 
         /// <summary>

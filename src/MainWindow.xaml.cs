@@ -4,8 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using WLTServer.Command;
 using WLTServer.Core.Helper;
-using WLTServer.Page;
-using WLTServer.Core.Model;
+using WLTServer.View;
 using MahApps.Metro.Controls;
 using System.ComponentModel;
 
@@ -30,9 +29,28 @@ namespace WLTServer
             WindowHelper.ShowPageAddAccountSet = new Action(() => { Frame.Navigate(new PageAddAccountSet()); });
             WindowHelper.ShowPageAccountSetManagement = new Action(() => { Frame.Navigate(new PageAccountSetManagement()); });
             WindowHelper.ShowPageVirtualDirectoryManagement = new Action(() => { Frame.Navigate(new PageVirtualDirectoryManagement()); });
-            WindowHelper.ShowPageAddVirtualDirectory = new Action(() => { Frame.Navigate(new PageVirtualDirAdd()); });
+            WindowHelper.ShowPageAddVirtualDirectory = new Action(() => { Frame.Navigate(new PageAddVirtualDirectory()); });
             WindowHelper.ShowPageDBConfig = new Action(() => { Frame.Navigate(new PageDBConfig()); });
+
+            WindowHelper.ShowPageAccountSetManagement();
         }
+
+        #region 菜单
+        private void DatabaseConfig_Click(object sender, RoutedEventArgs e)
+        {
+            WindowHelper.ShowPageDBConfig();
+        }
+
+        private void BtnSetting_Click(object sender, RoutedEventArgs e)
+        {
+            WindowHelper.ShowPageAccountSetManagement();
+        }
+
+        private void About_Click(object sender, RoutedEventArgs e)
+        {
+            MessageBox.Show(PublicClass.SystemName + "\r版本：" + PublicClass.SerVer + "\r版本序号：" + PublicClass.SerEdition, "关于", MessageBoxButton.OK, MessageBoxImage.Information);
+        }
+        #endregion
 
 
         /// <summary>
@@ -69,7 +87,13 @@ namespace WLTServer
         }
         #endregion
 
-      
+        #region 退出
+        private void Exit_Click(object sender, RoutedEventArgs e)
+        {
+            System.Environment.Exit(0);
+        }
+        #endregion
+
         #region 关闭窗口
         private void MetroWindow_Closing(object sender, CancelEventArgs e)
         {

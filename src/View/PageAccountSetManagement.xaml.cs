@@ -9,11 +9,11 @@ using System.Windows.Shapes;
 using DBUtility;
 using Lierda.WPFHelper;
 using Newtonsoft.Json;
-using WebHelper;
 using WLTDAL;
 using WLTServer.Command;
 using WLTServer.Core.Helper;
 using WLTServer.Model;
+using WLTServer.ViewModel;
 
 namespace WLTServer.View
 {
@@ -34,6 +34,11 @@ namespace WLTServer.View
         public PageAccountSetManagement()
         {
             InitializeComponent();
+            btnAddVirtualDirectoryText.Text = I18N.GetLanguageValue("btnAddVirtualDirectoryText");
+            btnRegisterAccountSetText.Text = I18N.GetLanguageValue("btnRegisterAccountSetText");
+            btnAddAccountSetText.Text = I18N.GetLanguageValue("btnAddAccountSetText");
+            btnEditAccountSetText.Text = I18N.GetLanguageValue("btnEditAccountSetText");
+            btnDelAccountSetText.Text = I18N.GetLanguageValue("btnDelAccountSetText");
         }
 
         private void Page_Loaded(object sender, RoutedEventArgs e)
@@ -71,24 +76,80 @@ namespace WLTServer.View
 
         #endregion
 
+        #region 选择站点
+        /// <summary>
+        /// 选中的站点交给 AccountSetModel，再执行 VDSelectionChangedCommand
+        /// </summary>
+        private void CbVirtualDirectoryList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            AccountSetViewModel vm = (AccountSetViewModel)DataContext;
+            IISModel site = cbVirtualDirectoryList.SelectedItem as IISModel;
+            if (site != null)
+            {
+                vm.AccountSetModel = new AccountSetModel { CodingAppId = site.IISSitId, StartAppName = site.IISSiteNameShort, StartAppFilePath = site.PathWayName };
+                vm.VDSelectionChangedCommand.Execute(site);
+            }
+        }
+        #endregion
+
+        #region 写入账套版本
+        /// <summary>
+        /// 把当前系统版本写入 DbHelperSQL.connectionString 的账套数据库
+        /// </summary>
+        private void CreateAccountSetAsync()
+        {
+            PageAccountSetManagement page = this;
+            // 连接在开始时取下，一键升级逐个账套改写它
+            string connection = DbHelperSQL.connectionString;
+            string msg = string.Empty;
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += (s, es) =>
+            {
+                page.Dispatcher.Invoke(new Action(delegate
+                {
+                    page._busyIndicator.IsBusy = true;
+                }));
+                try
+                {
+                    new Install().UpdateIISAdminInfo(connection, PublicClass.SerVer, PublicClass.SerEdition);
+                    msg = "账套版本更新成功!";
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.WriteLog("错误", "错误信息:", ex.ToString());
+                    msg = "账套版本更新失败!" + ex.Message;
+                }
+            };
+            worker.RunWorkerCompleted += (s, es) =>
+            {
+                page.Dispatcher.Invoke(new Action(delegate
+                {
+                    page._busyIndicator.IsBusy = false;
+                }));
+                Lierda.WPFHelper.MessageBox.Show(msg, "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+            };
+            worker.RunWorkerAsync();
+        }
+        #endregion
+
         //修改
         private void BtnUpdateAction_Click(object sender, RoutedEventArgs e)
         {
-            // Expects a selected row. With none, SelectedItem is null and reading SqlDbs throws.
+            // Expects a selected row. With none, SelectedItem is null and reading DataBaseName throws.
             var rowselect = (AccountSetModel)dg_VirtualDirectoryData.SelectedItem;
 
             // Only slots 14 to 22 are filled. string.Concat treats the null slots as empty, so the
-            // result is those nine pieces joined in order, with no separators added here.
+            // result is those nine pieces joined in order: Server=…;Database=…;User ID=…;Password=….
             string[] values = new string[25];
-            values[14] = "SqlServer";
+            values[14] = "Server=";
             values[15] = PublicClass.SqlServer;
-            values[16] = "Database";
-            values[17] = rowselect.SqlDbs;
-            values[18] = "UserID";
+            values[16] = ";Database=";
+            values[17] = rowselect.DataBaseName;
+            values[18] = ";User ID=";
             values[19] = PublicClass.SqlUser;
-            values[20] = "Password";
+            values[20] = ";Password=";
             values[21] = PublicClass.SqlPwd;
-            values[22] = "Connect TimeOut";
+            values[22] = ";Connect Timeout=30";
             // The connection string is static, so whatever reads it next targets this row's
             // database.
             DbHelperSQL.connectionString = string.Concat(values);
@@ -228,18 +289,18 @@ namespace WLTServer.View
                     // before the check, so every check runs against its own row.
                     foreach (AccountSetModel item in dg_VirtualDirectoryData.Items)
                     {
-                        PublicClass.SqlDbs = item.SqlDbs;
+                        PublicClass.SqlDbs = item.DataBaseName;
                         PublicClass.EditionName = item.EditionName;
                         string[] values = new string[25];
-                        values[14] = "SqlServer";
+                        values[14] = "Server=";
                         values[15] = PublicClass.SqlServer;
-                        values[16] = "Database";
-                        values[17] = item.SqlDbs;
-                        values[18] = "UserID";
+                        values[16] = ";Database=";
+                        values[17] = item.DataBaseName;
+                        values[18] = ";User ID=";
                         values[19] = PublicClass.SqlUser;
-                        values[20] = "Password";
+                        values[20] = ";Password=";
                         values[21] = PublicClass.SqlPwd;
-                        values[22] = "Connect TimeOut";
+                        values[22] = ";Connect Timeout=30";
                         DbHelperSQL.connectionString = string.Concat(values);
                         CheckAccountSetVersionAsync(true);
                     }

@@ -4,11 +4,9 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
-using WebHelper;
 using DBUtility;
 using WLTDAL;
 using Newtonsoft.Json;
-using WLTServer.Core.Model;
 using WLTServer.Core.Helper;
 using WLTServer.Command;
 namespace WLTServer.View
@@ -74,6 +72,61 @@ namespace WLTServer.View
             // Copied once at construction, so later changes to PublicClass.VirtualName do not
             // reach this page.
             this.VirtualName = PublicClass.VirtualName;
+        }
+        #endregion
+
+        #region 页面加载
+        private void PageAddAccountSet_Loaded(object sender, RoutedEventArgs e)
+        {
+            IsIISsupported();
+            // Loaded 订阅了两次，列表只填一次
+            if (this.SPOptVirtualDirectory.Visibility == Visibility.Visible && cbOptVirtualDirectory.Items.Count == 0)
+            {
+                VirtualDirectoryHelper VD = new VirtualDirectoryHelper();
+                DataTable dt = DESEncrypt.DataTableDecrypt(VD.GetSitesList_Different("-1" + PublicClass.SqlServer + PublicClass.ProductName).Tables[0]);
+                foreach (DataRow row in dt.Rows)
+                {
+                    cbOptVirtualDirectory.Items.Add(row["VirtualName"].ToString());
+                }
+                cbOptVirtualDirectory.SelectedItem = VirtualName;
+            }
+        }
+
+        private void CbOptVirtualDirectory_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (cbOptVirtualDirectory.SelectedItem != null)
+            {
+                this.VirtualName = cbOptVirtualDirectory.SelectedItem.ToString();
+            }
+        }
+        #endregion
+
+        #region 保存
+        private void BtnSave_Click(object sender, RoutedEventArgs e)
+        {
+            DataRowView version = cbWLTVersionList.SelectedItem as DataRowView;
+            string Messge = string.Empty;
+            if (txtAccountSetName.Text.Trim().Length == 0)
+            {
+                Messge = "账套名称不能为空!";
+            }
+            else if (cbGraspDBList.SelectedItem == null || cbGraspDBList.SelectedItem.ToString() == "")
+            {
+                Messge = "请选择数据库账套!";
+            }
+            else if (version == null)
+            {
+                Messge = "请选择授权版本!";
+            }
+            if (Messge.Length > 0)
+            {
+                MessageBox.Show(Messge, "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            SelectedAccountSet = cbGraspDBList.SelectedItem.ToString();
+            SelectedWLTVersionList = version["VersionsCode"].ToString();
+            AccountSetName = txtAccountSetName.Text.Trim();
+            DoWork(EditionType, SelectedAccountSet, AccountSetName, EditionType, SelectedWLTVersionList, version["VersionsName"].ToString(), SelectedAccountSet, VirtualName);
         }
         #endregion
 
@@ -154,7 +207,7 @@ namespace WLTServer.View
                         {
                             // Navigation happens before the message box below, so the message
                             // appears after the list page has been requested.
-                            this.NavigationService.Navigate(new Uri("/WebAdm;component/View/PageAccountSet.xaml", UriKind.Relative));
+                            this.NavigationService.Navigate(new Uri("/WebAdm;component/View/PageAccountSetManagement.xaml", UriKind.Relative));
                             Values = "成功保存账套数据信息";
                         }
                         else
@@ -200,7 +253,7 @@ namespace WLTServer.View
         /// <param name="e"></param>
         private void BtnCancel_Click(object sender, RoutedEventArgs e)
         {
-            this.NavigationService.Navigate(new Uri("/WebAdm;component/View/PageAccountSet.xaml", UriKind.Relative));
+            this.NavigationService.Navigate(new Uri("/WebAdm;component/View/PageAccountSetManagement.xaml", UriKind.Relative));
         }
         #endregion
 

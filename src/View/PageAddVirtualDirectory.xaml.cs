@@ -293,7 +293,7 @@ namespace WLTServer.View
             }
             catch (Exception ex)
             {
-                LogEr._WriteLogEr("修改Web.Config失败", new string[] { "失败信息：", ex.Message });
+                LogHelper.WriteLogs("修改Web.Config失败", new string[] { "失败信息：", ex.Message });
             }
         }
     }

@@ -446,7 +446,7 @@ namespace WLTServer.ViewModel
             // The reserved id is refused before any configuration is written.
             if (AccountSetModel.CodingAppId == Convert.ToInt32(EnumStatus.Normal_Manger))
             {
-                MessageBoxResult res = MessageBox.Show("超级管理员预留!无法新增或修改,请洽咨询负责人!", "警告信息", MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBoxResult res = System.Windows.MessageBox.Show("超级管理员预留!无法新增或修改,请洽咨询负责人!", "警告信息", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
             else

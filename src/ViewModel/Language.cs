@@ -22,6 +22,16 @@ namespace WLTServer.ViewModel
         private static string _currentLanguage;
         private static List<Language> _languageIndex;
 
+        static I18N()
+        {
+            // 语言资源在 Lang/ 下，目前只有中文
+            _languageIndex = new List<Language>
+            {
+                new Language { LangID = "zh-CN", Resource = new ResourceDictionary { Source = new System.Uri("/WebAdm;component/Lang/zh-CN.xaml", System.UriKind.Relative) } }
+            };
+            _currentLanguage = "zh-CN";
+        }
+
         public static string CurrentLanguage { get { return _currentLanguage; } set { if (_currentLanguage != value) _currentLanguage = value; } }
         public static List<Language> LanguageIndex { get { return _languageIndex; } }
 
