@@ -54,7 +54,6 @@ namespace Hardcodet.Wpf.TaskbarNotification
 
         public void ShowBalloonTip(string title, string message, BalloonIcon symbol)
         {
-            notifyIcon.Text = title ?? "";
             notifyIcon.ShowBalloonTip(3000, title, message, (Forms.ToolTipIcon)symbol);
         }
     }
