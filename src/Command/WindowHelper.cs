@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Windows;
 using WLTServer.Core.Helper;
 using WLTServer.Model;
 
@@ -28,7 +27,7 @@ namespace WLTServer.Command
         /// </summary>
         public static void WindowBoss(Action action)
         {
-            Application.Current.Dispatcher.Invoke(action);
+            Lierda.WPFHelper.DispatcherHelper.Invoke(action);
         }
         #endregion
 
