@@ -18,7 +18,7 @@ namespace WLTDAL
         public DataTable SelectDateBase()
         {
             return DbHelperSQL.Query(DbHelperSQL.connectionStringtext,
-                "select * from (select 0 as database_id, null as create_date, null as state_desc, N'' as name" +
+                "select * from (select 0 as database_id, cast(null as datetime) as create_date, cast(null as nvarchar(60)) as state_desc, N'' as name" +
                 " union all select database_id, create_date, state_desc, name from sys.databases) t" +
                 " order by case when database_id = 0 then 0 when database_id > 4 then 1 else 2 end, name");
         }
