@@ -54,7 +54,7 @@ namespace WLTServer
             catch (System.ComponentModel.Win32Exception ex)
             {
                 //记录系统异常
-                using (System.Diagnostics.EventLog myEventLog = new System.Diagnostics.EventLog("源文件服务程序"))
+                using (System.Diagnostics.EventLog myEventLog = new System.Diagnostics.EventLog("Application", ".", "源文件服务程序"))
                 {
                     // A Win32Exception from launching the service program is written to the event
                     // log instead of stopping startup; other exception types are not caught here.

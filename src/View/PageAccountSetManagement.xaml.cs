@@ -135,8 +135,9 @@ namespace WLTServer.View
         //修改
         private void BtnUpdateAction_Click(object sender, RoutedEventArgs e)
         {
-            // Expects a selected row. With none, SelectedItem is null and reading DataBaseName throws.
-            var rowselect = (AccountSetModel)dg_VirtualDirectoryData.SelectedItem;
+            // The clicked button sits in a row, so its DataContext is that row's account set, whether
+            // or not the row is selected.
+            var rowselect = (AccountSetModel)((FrameworkElement)sender).DataContext;
 
             // Only slots 14 to 22 are filled. string.Concat treats the null slots as empty, so the
             // result is those nine pieces joined in order: Server=…;Database=…;User ID=…;Password=….

@@ -303,6 +303,7 @@ namespace WLTServer.View
                 sTmp[1] = "BindDbName";
                 sTmp[2] = ex.Message;
                 LogHelper.WriteLogs(stMessage, sTmp);
+                MessageBox.Show(ex.Message, "提示", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         #endregion
@@ -447,7 +448,7 @@ namespace WLTServer.View
                 // Null both when no rows were found and when no code matched.
                 if (cbWLTVersionList.SelectedItem == null)
                 {
-                    btnSave.IsEnabled = true;
+                    btnSave.IsEnabled = false;
                     string Messge = string.Empty;
                     switch (Values)
                     {

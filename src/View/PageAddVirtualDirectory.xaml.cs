@@ -131,6 +131,10 @@ namespace WLTServer.View
                     MessageBoxResult dr = System.Windows.MessageBox.Show("单位名称不能为空!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
 
                 }
+                else if (cbWebSiteName.SelectedItem == null)
+                {
+                    MessageBoxResult dr = System.Windows.MessageBox.Show("系统检测到没有安装IIS,请先安装IIS");
+                }
                 else
                 {
                     Install install = new Install();
@@ -143,8 +147,7 @@ namespace WLTServer.View
                     iISModel.PhysicalPath = txtPhysicalPath.Text.Trim();
                     iISModel.CorporateName = txtCorporateName.Text.Trim();
                     iISModel.put = PublicClass.SerVer + "新增虚拟目录" + PublicClass.SerEdition;
-                    // A site must be selected, because SelectedItem is read here before the try
-                    // block.
+                    // A site is selected here (checked above), so SelectedItem is not null.
                     iISModel.Domain = cbWebSiteName.SelectedItem.ToString();
 
 
@@ -155,7 +158,7 @@ namespace WLTServer.View
 
 
                         VirtualDirectoryHelper VHelper = new VirtualDirectoryHelper();
-                        if (Directory.Exists(iISModel.PhysicalPath))
+                        if (string.IsNullOrWhiteSpace(iISModel.PhysicalPath))
                         {
                             MessageBoxResult dr = System.Windows.MessageBox.Show("物理路径不能为空!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
@@ -163,6 +166,14 @@ namespace WLTServer.View
                         if (WindowHelper.EditVirtualDirectory != null)
                         {
                             int count = VHelper.Count(VirtualName);
+
+                            // When the rename fails, the method returns before the old folder is
+                            // deleted and before TryCreate.
+                            if (setIntercalate.UpdateVirtualName(VirtualName, iISModel.VirtualName) == false)
+                            {
+                                MessageBoxResult dr = System.Windows.MessageBox.Show("虚拟目录创建失败!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                                return;
+                            }
 
                             #region 删除原物理目录
 
@@ -197,13 +208,6 @@ namespace WLTServer.View
                             }
 
                             returnValue rs1 = IISManger.CreateUserIIS(Object2, VirtualName);
-                            // When the rename fails, the method returns before TryCreate. The old
-                            // folder has already been deleted by then.
-                            if (setIntercalate.UpdateVirtualName(VirtualName, iISModel.VirtualName) == false)
-                            {
-                                MessageBoxResult dr = System.Windows.MessageBox.Show("虚拟目录创建失败!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-                                return;
-                            }
                             // This marks the edit path, so the check after saving shows "modified"
                             // instead of the add prompt.
                             result = "新增成功!";
@@ -227,8 +231,7 @@ namespace WLTServer.View
                         }), new object[0]);
 
                         // Web.config is written before the record is saved. WriteInWebConfig shows
-                        // or logs its own failures rather than throwing them, so InsertOrUpdate
-                        // still runs.
+                        // its own failures rather than throwing them, so InsertOrUpdate still runs.
                         WriteInWebConfig(iISModel);
 
                         int i = VHelper.InsertOrUpdate(iISModel);
@@ -283,8 +286,8 @@ namespace WLTServer.View
             string str1 = str1 = des.Encrypt(NodeSelectHelper.SetComplex(textGet), @"YOUR_DES_KEY");
             try
             {
-                // A false return is reported to the user. An exception is only logged, so the
-                // caller continues either way.
+                // A false return and an exception are both reported to the user; the caller
+                // continues either way.
                 if (PathHelper.ModifyWebConfigAboutDataBaseConfig(pd, Model.PhysicalPath, str1, PublicClass.SerVer) == false)
                 {
                     MessageBoxResult dr = System.Windows.MessageBox.Show("数据库配置文件Web.Config配置失败，请手动修改!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -294,6 +297,7 @@ namespace WLTServer.View
             catch (Exception ex)
             {
                 LogHelper.WriteLogs("修改Web.Config失败", new string[] { "失败信息：", ex.Message });
+                MessageBoxResult dr = System.Windows.MessageBox.Show("数据库配置文件Web.Config配置失败，请手动修改!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
         }
     }

@@ -401,7 +401,7 @@ namespace WLTServer.ViewModel
             }
             catch (Exception ex)
             {
-                bReturn = true;
+                bReturn = false;
                 LogHelper.WriteLog("错误", "错误信息:", ex.ToString());
             }
             return bReturn;

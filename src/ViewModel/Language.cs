@@ -13,7 +13,7 @@ namespace WLTServer.ViewModel
         public ResourceDictionary Resource
         {
             get { return _resource; }
-            set { _resource = value; RaisePropertyChanged(nameof(_resource)); }
+            set { _resource = value; RaisePropertyChanged(nameof(Resource)); }
         }
     }
 

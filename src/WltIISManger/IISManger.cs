@@ -45,17 +45,23 @@ namespace WltIISManger
         }
 
         /// <summary>
-        /// 在网站下创建虚拟目录（物理路径不存在时先创建），已存在时返回假
+        /// 在网站下创建虚拟目录（物理路径不存在时先创建）；已存在且指向别的物理路径时返回假，
+        /// 指向同一路径时（修改而不改名）只重建物理路径
         /// </summary>
         public static returnValue TryCreate(string siteName, string virtualName, string physicalPath)
         {
             using (DirectoryEntry root = GetSiteRoot(siteName))
             {
-                if (root == null || Find(root, virtualName) != null)
+                DirectoryEntry old = root == null ? null : Find(root, virtualName);
+                if (root == null || (old != null && !string.Equals(old.Properties["Path"].Value as string, physicalPath, StringComparison.OrdinalIgnoreCase)))
                 {
                     return returnValue.假;
                 }
                 Directory.CreateDirectory(physicalPath);
+                if (old != null)
+                {
+                    return returnValue.真;
+                }
                 DirectoryEntry dir = root.Children.Add(virtualName, "IIsWebVirtualDir");
                 dir.Properties["Path"][0] = physicalPath;
                 dir.Properties["AccessRead"][0] = true;

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Xml;
 using DBUtility;
@@ -8,6 +9,7 @@ using Microsoft.Data.Sqlite;
 using WLTDAL;
 using WLTServer.Core.Helper;
 using WLTServer.Model;
+using WLTServer.ViewModel;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -93,6 +95,16 @@ namespace WLTServer.Tests
             Assert.True(new SetIntercalate().UpdateVirtualName("shop", "shop2"));
             Assert.Equal(0, helper.Count("shop"));
             Assert.Equal(1, helper.Count("shop2"));
+        }
+
+        [Fact]
+        public void SiteListThatCannotBeReadIsNotReportedAsLoaded()
+        {
+            // WebAdm.db 所在的文件夹不存在，站点列表读取失败
+            DbHelperSQLite.connectionString = DbHelperSQLite.GetConnectionString("WebAdm", Path.Combine(folder, "missing"));
+            // 构造函数在后台加载列表，这里只调用 OptVirtualDirectory
+            AccountSetViewModel vm = (AccountSetViewModel)FormatterServices.GetUninitializedObject(typeof(AccountSetViewModel));
+            Assert.False(vm.OptVirtualDirectory());
         }
 
         [Fact]
