@@ -25,7 +25,7 @@ namespace WLTServer.Command
         /// <summary>
         /// 在界面线程上切换页面
         /// </summary>
-        public static void WindowBoss(Action action)
+        public static void SwitchPage(Action action)
         {
             Lierda.WPFHelper.DispatcherHelper.Invoke(action);
         }

@@ -242,7 +242,7 @@ namespace WLTServer.View
                         }
                         if (System.Windows.MessageBox.Show("新增成功!是否返回虚拟目录管理?", "提示", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                         {
-                            WindowHelper.WindowBoss(WindowHelper.ShowPageVirtualDirectoryManagement);
+                            WindowHelper.SwitchPage(WindowHelper.ShowPageVirtualDirectoryManagement);
                         }
                     }
                     catch (Exception f1)

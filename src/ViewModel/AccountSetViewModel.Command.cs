@@ -12,7 +12,7 @@ namespace WLTServer.ViewModel
         /// <summary>
         /// 注册提示，站点列表，账套列表
         /// </summary>
-        private void SingletonAttribute()
+        private void Initialize()
         {
             ShowRegistrationTips();
             // 与页面上站点列表的显示条件相同

@@ -37,13 +37,13 @@ namespace WLTServer.ViewModel
         /// </summary>
         public AccountSetViewModel()
         {
-            // SingletonAttribute runs on a thread-pool task, so the constructor returns without
+            // Initialize runs on a thread-pool task, so the constructor returns without
             // waiting, and anything it sets may not be ready when bindings first read this view
             // model.
             Task task = Task.Factory.StartNew(() =>
                 {
 
-                    SingletonAttribute();
+                    Initialize();
                 }
            );
         }
