@@ -27,7 +27,7 @@ namespace WLTServer.View
         /// <summary>
         /// Replaced with a new worker on each DoWork call.
         /// </summary>
-        private BackgroundWorker bgMeet;
+        private BackgroundWorker bgWorker;
 
         WindowHelper Helper = new WindowHelper();
 
@@ -160,8 +160,8 @@ namespace WLTServer.View
         private void CheckAccountSetVersionAsync(bool IsOneClickUpgrade)
         {
             DataTable dt = new DataTable();
-            Install helpers = new Install();
-            dt = helpers.GetIISAdminInfo();
+            Install install = new Install();
+            dt = install.GetIISAdminInfo();
 
             //获取数值
             string SetNo = "";
@@ -171,14 +171,14 @@ namespace WLTServer.View
             // then 8. With fewer than 6 rows nothing is read and SetNo stays empty.
             for (int i = 3; i <= (dt.Rows.Count - 3); i += 5)
             {
-                string zze = dt.Rows[i]["Path"].ToString().Trim();
+                string path = dt.Rows[i]["Path"].ToString().Trim();
                 // "<DIR>" appends the bare value, while "DIR" wraps it in commas. Any other Path
                 // adds nothing.
-                if (zze == "<DIR>")
+                if (path == "<DIR>")
                 {
                     SetNo += dt.Rows[i]["File Version"].ToString().Trim();
                 }
-                else if (zze == "DIR")
+                else if (path == "DIR")
                 {
                     SetNo += "," + dt.Rows[i]["File Version"].ToString().Trim() + ",";
                 }
@@ -222,10 +222,10 @@ namespace WLTServer.View
         public void DoWork()
         {
             PageAccountSetManagement page = this;
-            bgMeet = new BackgroundWorker();
+            bgWorker = new BackgroundWorker();
             string ReturnValues = string.Empty;
-            bgMeet.WorkerSupportsCancellation = true;
-            bgMeet.DoWork += (s, es) =>
+            bgWorker.WorkerSupportsCancellation = true;
+            bgWorker.DoWork += (s, es) =>
             {
                 // DoWork runs off the UI thread, so the indicator must be set through the
                 // dispatcher.
@@ -237,7 +237,7 @@ namespace WLTServer.View
                 // assignment has finished.
                 ReturnValues = page.Helper.DoDosCommand("version");
             };
-            bgMeet.RunWorkerCompleted += (s, es) =>
+            bgWorker.RunWorkerCompleted += (s, es) =>
             {
                 page.Dispatcher.Invoke(new Action(delegate
                 {
@@ -275,7 +275,7 @@ namespace WLTServer.View
                 }
                 Lierda.WPFHelper.MessageBox.Show(msg, "提示", MessageBoxButton.OK, MessageBoxImage.Information);
             };
-            bgMeet.RunWorkerAsync();
+            bgWorker.RunWorkerAsync();
         }
 
         //一键升级 点击事件
@@ -283,7 +283,7 @@ namespace WLTServer.View
         {
             if (Lierda.WPFHelper.MessageBox.Show("建议进行数据备份，是否需要备份？", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Information) == MessageBoxResult.OK)
             {
-                Install helpers = new Install();
+                Install install = new Install();
                 if (dg_VirtualDirectoryData.Items.Count > 0)
                 {
                     // Each pass overwrites the shared SqlDbs, EditionName and connection string

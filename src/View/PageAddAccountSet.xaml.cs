@@ -54,7 +54,7 @@ namespace WLTServer.View
         /// <summary>
         /// 异步调用函数
         /// </summary>
-        private System.ComponentModel.BackgroundWorker bgMeet;
+        private System.ComponentModel.BackgroundWorker bgWorker;
 
         /// <summary>
         /// 虚拟目录创建状态
@@ -159,14 +159,14 @@ namespace WLTServer.View
         public void DoWork(string type,string ZTCode,string ZTName,string EditionTypeVlues,string EditionName,string ShowEditionName,string dbs, string VirtualName)
         {
             #region 调用后台线程处理服务器连接
-            bgMeet = new System.ComponentModel.BackgroundWorker();
-            bgMeet.WorkerReportsProgress = true;
+            bgWorker = new System.ComponentModel.BackgroundWorker();
+            bgWorker.WorkerReportsProgress = true;
 
             //处理返回值标识
             string ReturnValues = string.Empty;
             // DoWork runs on a pool thread, so the busy indicator has to be set through the
             // Dispatcher.
-            bgMeet.DoWork += delegate(object s, System.ComponentModel.DoWorkEventArgs es)
+            bgWorker.DoWork += delegate(object s, System.ComponentModel.DoWorkEventArgs es)
             {
                 this.Dispatcher.Invoke((Action)(() =>
                 {
@@ -176,7 +176,7 @@ namespace WLTServer.View
                 ReturnValues = Helper.Info;
             };
             //消息处理完成后调用函数
-            bgMeet.RunWorkerCompleted += delegate(object s, System.ComponentModel.RunWorkerCompletedEventArgs es)
+            bgWorker.RunWorkerCompleted += delegate(object s, System.ComponentModel.RunWorkerCompletedEventArgs es)
             {
                 // Started from the UI thread, the completed handler runs on it, so it can read
                 // ReturnValues written in DoWork.
@@ -241,7 +241,7 @@ namespace WLTServer.View
                 MessageBoxResult Message = MessageBox.Show(Values, "提示", MessageBoxButton.OK, MessageBoxImage.Information);
             };
             #endregion
-            bgMeet.RunWorkerAsync();
+            bgWorker.RunWorkerAsync();
         }
         #endregion 
 
@@ -328,8 +328,8 @@ namespace WLTServer.View
                 cbGraspDBList.Items.Remove("");
                 // The edition read from the chosen database becomes the serial passed to
                 // GetBillMenu.
-                var vvv = GetDBGraspEdition();
-                this.ReadAppDataModelJoinVersion(vvv);//获取账套对应的服务器
+                var edition = GetDBGraspEdition();
+                this.ReadAppDataModelJoinVersion(edition);//获取账套对应的服务器
             }
         }
         #endregion 
@@ -431,13 +431,13 @@ namespace WLTServer.View
                 // while ItemsSource is set.
                 cbWLTVersionList.ItemsSource = null;
                 cbWLTVersionList.Items.Clear();
-                DataTable charegelist = new DataTable();
+                DataTable editionList = new DataTable();
                 // Builds a filter such as filedvalue='2' for EditionType "2".
-                charegelist = DAL.SelectInfo(string.Format("filedvalue='{0}{1}", EditionType, "'"));
+                editionList = DAL.SelectInfo(string.Format("filedvalue='{0}{1}", EditionType, "'"));
                 //判断授权内容是否存在
-                if (charegelist.Rows.Count > 0)
+                if (editionList.Rows.Count > 0)
                 {
-                    AccessEditionTbl = charegelist;
+                    AccessEditionTbl = editionList;
                     cbWLTVersionList.ItemsSource = AccessEditionTbl.DefaultView;
                     cbWLTVersionList.DisplayMemberPath = "VersionsName";
                     cbWLTVersionList.SelectedValuePath = "VersionsCode";

@@ -88,11 +88,10 @@ namespace WLTServer.View
         {
             try
             {
-                // This local Path hides the field that holds the old folder.
-                string Path = AppDomain.CurrentDomain.BaseDirectory;
+                string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 char[] charArray = new char[1];
                 charArray[0] = '\\';
-                string StrNew = Path.TrimEnd(charArray);
+                string StrNew = baseDirectory.TrimEnd(charArray);
                 // The new folder sits next to the program's own folder, e.g. base
                 // "D:\Tools\Server\" is trimmed to "D:\Tools\Server", its parent is "D:\Tools",
                 // and name "shop" gives "D:\Tools\shop". If the trimmed base has no backslash,
@@ -245,18 +244,18 @@ namespace WLTServer.View
                             WindowHelper.SwitchPage(WindowHelper.ShowPageVirtualDirectoryManagement);
                         }
                     }
-                    catch (Exception f1)
+                    catch (Exception ex)
                     {
                         // This match relies on the exact exception message text, so a message in
                         // another wording or language goes to the general branch.
-                        if (f1.Message.Contains("申请的操作无效。当 EnableWritePermissions 为 false 时无法读取或修改 '"))
+                        if (ex.Message.Contains("申请的操作无效。当 EnableWritePermissions 为 false 时无法读取或修改 '"))
                         {
                             MessageBoxResult dr = System.Windows.MessageBox.Show("物理路径盘内存在‘保留内存’跳过‘恢复盘内存’操作直接重启电脑?", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
                         }
                         else
                         {
-                            MessageBoxResult dr = System.Windows.MessageBox.Show("" + f1.Message, "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            MessageBoxResult dr = System.Windows.MessageBox.Show("" + ex.Message, "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                         }
 
                     }
@@ -270,7 +269,7 @@ namespace WLTServer.View
         /// <param name="Model">Model</param>
         private void WriteInWebConfig(IISModel Model)
         {
-            InstallData pd = new InstallData();
+            InstallData installData = new InstallData();
             DESEncrypt des = this.des;
             // Entries alternate between key and value: Server, uid and pwd, each followed by the
             // current SQL setting.
@@ -288,7 +287,7 @@ namespace WLTServer.View
             {
                 // A false return and an exception are both reported to the user; the caller
                 // continues either way.
-                if (PathHelper.ModifyWebConfigAboutDataBaseConfig(pd, Model.PhysicalPath, str1, PublicClass.SerVer) == false)
+                if (PathHelper.ModifyWebConfigAboutDataBaseConfig(installData, Model.PhysicalPath, str1, PublicClass.SerVer) == false)
                 {
                     MessageBoxResult dr = System.Windows.MessageBox.Show("数据库配置文件Web.Config配置失败，请手动修改!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
