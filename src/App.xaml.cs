@@ -44,7 +44,7 @@ namespace WLTServer
                     string fullpath = Path.Combine(Core.Helper.PublicClass.RunAddress, relpath);
                     if (File.Exists(fullpath))
                     {
-                        System.Diagnostics.Process pro = System.Diagnostics.Process.Start(fullpath);
+                        System.Diagnostics.Process.Start(fullpath);
                     }
 
                     LogHelper.WriteLog("App.Application_Startup", "Windows服务启动成功!");

@@ -98,16 +98,15 @@ namespace WLTServer.View
         /// </summary>
         private void CreateAccountSetAsync()
         {
-            PageAccountSetManagement page = this;
             // 连接在开始时取下，一键升级逐个账套改写它
             string connection = DbHelperSQL.connectionString;
             string msg = string.Empty;
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += (s, es) =>
             {
-                page.Dispatcher.Invoke(new Action(delegate
+                this.Dispatcher.Invoke(new Action(delegate
                 {
-                    page._busyIndicator.IsBusy = true;
+                    this._busyIndicator.IsBusy = true;
                 }));
                 try
                 {
@@ -122,9 +121,9 @@ namespace WLTServer.View
             };
             worker.RunWorkerCompleted += (s, es) =>
             {
-                page.Dispatcher.Invoke(new Action(delegate
+                this.Dispatcher.Invoke(new Action(delegate
                 {
-                    page._busyIndicator.IsBusy = false;
+                    this._busyIndicator.IsBusy = false;
                 }));
                 Lierda.WPFHelper.MessageBox.Show(msg, "提示", MessageBoxButton.OK, MessageBoxImage.Information);
             };
@@ -159,9 +158,8 @@ namespace WLTServer.View
         }
         private void CheckAccountSetVersionAsync(bool IsOneClickUpgrade)
         {
-            DataTable dt = new DataTable();
             Install install = new Install();
-            dt = install.GetIISAdminInfo();
+            DataTable dt = install.GetIISAdminInfo();
 
             //获取数值
             string SetNo = "";
@@ -221,7 +219,6 @@ namespace WLTServer.View
 
         public void DoWork()
         {
-            PageAccountSetManagement page = this;
             bgWorker = new BackgroundWorker();
             string ReturnValues = string.Empty;
             bgWorker.WorkerSupportsCancellation = true;
@@ -229,19 +226,19 @@ namespace WLTServer.View
             {
                 // DoWork runs off the UI thread, so the indicator must be set through the
                 // dispatcher.
-                page.Dispatcher.Invoke(new Action(delegate
+                this.Dispatcher.Invoke(new Action(delegate
                 {
-                    page._busyIndicator.IsBusy = true;
+                    this._busyIndicator.IsBusy = true;
                 }));
                 // Captured by both lambdas. The completed handler reads it only after this
                 // assignment has finished.
-                ReturnValues = page.Helper.DoDosCommand("version");
+                ReturnValues = this.Helper.DoDosCommand("version");
             };
             bgWorker.RunWorkerCompleted += (s, es) =>
             {
-                page.Dispatcher.Invoke(new Action(delegate
+                this.Dispatcher.Invoke(new Action(delegate
                 {
-                    page._busyIndicator.IsBusy = false;
+                    this._busyIndicator.IsBusy = false;
                 }));
                 string msg = string.Empty;
                 // Output is matched exactly, localised text included. Anything unmatched is shown
@@ -283,7 +280,6 @@ namespace WLTServer.View
         {
             if (Lierda.WPFHelper.MessageBox.Show("建议进行数据备份，是否需要备份？", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Information) == MessageBoxResult.OK)
             {
-                Install install = new Install();
                 if (dg_VirtualDirectoryData.Items.Count > 0)
                 {
                     // Each pass overwrites the shared SqlDbs, EditionName and connection string
@@ -308,7 +304,7 @@ namespace WLTServer.View
                 }
                 else
                 {
-                    MessageBoxResult result = Lierda.WPFHelper.MessageBox.Show("请先安装账套~", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Information);
+                    Lierda.WPFHelper.MessageBox.Show("请先安装账套~", "提示", MessageBoxButton.OKCancel, MessageBoxImage.Information);
                 }
             }
         }

@@ -168,10 +168,10 @@ namespace WLTServer.View
             // Dispatcher.
             bgWorker.DoWork += delegate(object s, System.ComponentModel.DoWorkEventArgs es)
             {
-                this.Dispatcher.Invoke((Action)(() =>
+                this.Dispatcher.Invoke(() =>
                 {
                     this._busyIndicator.IsBusy = true;
-                }));
+                });
                 //开始链接服务器
                 ReturnValues = Helper.Info;
             };
@@ -180,10 +180,10 @@ namespace WLTServer.View
             {
                 // Started from the UI thread, the completed handler runs on it, so it can read
                 // ReturnValues written in DoWork.
-                this.Dispatcher.Invoke((Action)(() =>
+                this.Dispatcher.Invoke(() =>
                 {
                     this._busyIndicator.IsBusy = false;
-                }));
+                });
 
                 string Values = string.Empty;
                 // The case keys mirror the values GetBillMenu can produce ("1", "月结账套", "2",
@@ -238,7 +238,7 @@ namespace WLTServer.View
                         break;
                 }
                 // Shown for every outcome, success included.
-                MessageBoxResult Message = MessageBox.Show(Values, "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show(Values, "提示", MessageBoxButton.OK, MessageBoxImage.Information);
             };
             #endregion
             bgWorker.RunWorkerAsync();
@@ -263,8 +263,6 @@ namespace WLTServer.View
         /// </summary>
         private void BindDbName()
         {
-            DataTable dt = new DataTable();
-
             // These are static connection strings that the DAL queries read, so they must be set
             // before SelectDateBase runs.
             DbHelperSQLite.connectionString = DbHelperSQLite.GetConnectionString("WebAdm", PublicClass.RunAddress);
@@ -275,7 +273,7 @@ namespace WLTServer.View
                 // The list is bound only once; later drop-down openings reuse the existing items.
                 if (cbGraspDBList.Items.Count == 0) //只有项数为0时才绑定账套
                 {
-                    dt = DAL.SelectDateBase();
+                    DataTable dt = DAL.SelectDateBase();
                     int count = dt.Rows.Count;
                     if (count > 0)
                     {
@@ -290,7 +288,7 @@ namespace WLTServer.View
                     else
                     {
                         // Reached only when the query returns zero rows.
-                        MessageBoxResult mes = MessageBox.Show("请选择或创建一个账套", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        MessageBox.Show("请选择或创建一个账套", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
                     }
                 }
@@ -319,7 +317,7 @@ namespace WLTServer.View
             // An empty entry puts a placeholder into the version list instead of loading editions.
             if (cbGraspDBList.SelectedItem.ToString() == "")
             {
-                int i = cbWLTVersionList.Items.Add("请选择授权可选项");
+                cbWLTVersionList.Items.Add("请选择授权可选项");
                 cbWLTVersionList.SelectedIndex = 0;
             }
             else
@@ -371,13 +369,13 @@ namespace WLTServer.View
                     sTmp[1] = "GetDBGraspEdition";
                     sTmp[2] = ex.Message;
                     LogHelper.WriteLogs(stMessage, sTmp);
-                    MessageBoxResult mes = MessageBox.Show("所选账套是旧版本，请更新账套或重新创建账套再进行添加", "提示", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show("所选账套是旧版本，请更新账套或重新创建账套再进行添加", "提示", MessageBoxButton.OK, MessageBoxImage.Error);
                     return EditionName;
                 }
             }
             else
             {
-                MessageBoxResult Message = MessageBox.Show("所选账套是旧版本，请更新账套或重新创建账套再进行添加", "提示", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("所选账套是旧版本，请更新账套或重新创建账套再进行添加", "提示", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             return EditionName;
         }
@@ -431,9 +429,8 @@ namespace WLTServer.View
                 // while ItemsSource is set.
                 cbWLTVersionList.ItemsSource = null;
                 cbWLTVersionList.Items.Clear();
-                DataTable editionList = new DataTable();
                 // Builds a filter such as filedvalue='2' for EditionType "2".
-                editionList = DAL.SelectInfo(string.Format("filedvalue='{0}{1}", EditionType, "'"));
+                DataTable editionList = DAL.SelectInfo(string.Format("filedvalue='{0}{1}", EditionType, "'"));
                 //判断授权内容是否存在
                 if (editionList.Rows.Count > 0)
                 {
@@ -469,7 +466,7 @@ namespace WLTServer.View
                             Messge = "500041";
                             break;
                     }
-                    MessageBoxResult Message = MessageBox.Show(Messge, "提示", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(Messge, "提示", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             catch (Exception ex)
@@ -481,7 +478,7 @@ namespace WLTServer.View
                 sTmp[1] = "ReadAppDataModelJoinVersion";
                 sTmp[2] = ex.Message;
                 LogHelper.WriteLogs(stMessage, sTmp);
-                MessageBoxResult Message = MessageBox.Show("500041", "提示", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("500041", "提示", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         #endregion 

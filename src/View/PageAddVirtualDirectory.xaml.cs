@@ -76,7 +76,7 @@ namespace WLTServer.View
             }
             else
             {
-                MessageBoxResult dr = System.Windows.MessageBox.Show("系统检测到没有安装IIS,请先安装IIS");
+                System.Windows.MessageBox.Show("系统检测到没有安装IIS,请先安装IIS");
             }
         }
         /// <summary>
@@ -89,16 +89,14 @@ namespace WLTServer.View
             try
             {
                 string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                char[] charArray = new char[1];
-                charArray[0] = '\\';
-                string StrNew = baseDirectory.TrimEnd(charArray);
+                string StrNew = baseDirectory.TrimEnd('\\');
                 // The new folder sits next to the program's own folder, e.g. base
                 // "D:\Tools\Server\" is trimmed to "D:\Tools\Server", its parent is "D:\Tools",
                 // and name "shop" gives "D:\Tools\shop". If the trimmed base has no backslash,
                 // LastIndexOf returns -1 and Substring throws, and the catch rethrows it.
-                txtPhysicalPath.Text = StrNew.Substring(0, StrNew.LastIndexOf('\\')) + "\\" + txtVDName.Text.ToString().Trim();
+                txtPhysicalPath.Text = StrNew.Substring(0, StrNew.LastIndexOf('\\')) + "\\" + txtVDName.Text.Trim();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
@@ -114,7 +112,7 @@ namespace WLTServer.View
 
             if (txtVDName.Text == "")
             {
-                MessageBoxResult dr = System.Windows.MessageBox.Show("虚拟目录名称不能为空!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                System.Windows.MessageBox.Show("虚拟目录名称不能为空!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
             else
             {
@@ -123,20 +121,19 @@ namespace WLTServer.View
                 Regex regex = new System.Text.RegularExpressions.Regex(@"^[a-zA-Z0-9_-]*$");
                 if ((regex.IsMatch(txtVDName.Text.Trim()) == false))
                 {
-                    MessageBoxResult dr = System.Windows.MessageBox.Show("虚拟目录名称字符不合法!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    System.Windows.MessageBox.Show("虚拟目录名称字符不合法!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 else if (txtCorporateName.Text.Trim().Length == 0)
                 {
-                    MessageBoxResult dr = System.Windows.MessageBox.Show("单位名称不能为空!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    System.Windows.MessageBox.Show("单位名称不能为空!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
 
                 }
                 else if (cbWebSiteName.SelectedItem == null)
                 {
-                    MessageBoxResult dr = System.Windows.MessageBox.Show("系统检测到没有安装IIS,请先安装IIS");
+                    System.Windows.MessageBox.Show("系统检测到没有安装IIS,请先安装IIS");
                 }
                 else
                 {
-                    Install install = new Install();
                     string result = "";
                     SetIntercalate setIntercalate = new SetIntercalate();
                     IISModel iISModel = new IISModel();
@@ -159,7 +156,7 @@ namespace WLTServer.View
                         VirtualDirectoryHelper VHelper = new VirtualDirectoryHelper();
                         if (string.IsNullOrWhiteSpace(iISModel.PhysicalPath))
                         {
-                            MessageBoxResult dr = System.Windows.MessageBox.Show("物理路径不能为空!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            System.Windows.MessageBox.Show("物理路径不能为空!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
                         }
                         if (WindowHelper.EditVirtualDirectory != null)
@@ -170,7 +167,7 @@ namespace WLTServer.View
                             // deleted and before TryCreate.
                             if (setIntercalate.UpdateVirtualName(VirtualName, iISModel.VirtualName) == false)
                             {
-                                MessageBoxResult dr = System.Windows.MessageBox.Show("虚拟目录创建失败!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                                System.Windows.MessageBox.Show("虚拟目录创建失败!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                                 return;
                             }
 
@@ -206,7 +203,7 @@ namespace WLTServer.View
                                 Object2 = "Web用户";
                             }
 
-                            returnValue rs1 = IISManger.CreateUserIIS(Object2, VirtualName);
+                            IISManger.CreateUserIIS(Object2, VirtualName);
                             // This marks the edit path, so the check after saving shows "modified"
                             // instead of the add prompt.
                             result = "新增成功!";
@@ -219,11 +216,11 @@ namespace WLTServer.View
 
                         if (rs != returnValue.真)
                         {
-                            MessageBoxResult dr = System.Windows.MessageBox.Show("数据库中已存在这个虚拟目录!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            System.Windows.MessageBox.Show("数据库中已存在这个虚拟目录!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
                         }
 
-                        object ret = this.Dispatcher.Invoke(new Action(() =>
+                        this.Dispatcher.Invoke(new Action(() =>
                         {
                             DirectoryInfo D = new DirectoryInfo(iISModel.PhysicalPath);
                             bool a = Directory.Exists(iISModel.PhysicalPath);
@@ -233,10 +230,10 @@ namespace WLTServer.View
                         // its own failures rather than throwing them, so InsertOrUpdate still runs.
                         WriteInWebConfig(iISModel);
 
-                        int i = VHelper.InsertOrUpdate(iISModel);
+                        VHelper.InsertOrUpdate(iISModel);
                         if (result == "新增成功!")
                         {
-                            MessageBoxResult dr = System.Windows.MessageBox.Show("修改成功!", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+                            System.Windows.MessageBox.Show("修改成功!", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
                             return;
                         }
                         if (System.Windows.MessageBox.Show("新增成功!是否返回虚拟目录管理?", "提示", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
@@ -250,12 +247,12 @@ namespace WLTServer.View
                         // another wording or language goes to the general branch.
                         if (ex.Message.Contains("申请的操作无效。当 EnableWritePermissions 为 false 时无法读取或修改 '"))
                         {
-                            MessageBoxResult dr = System.Windows.MessageBox.Show("物理路径盘内存在‘保留内存’跳过‘恢复盘内存’操作直接重启电脑?", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            System.Windows.MessageBox.Show("物理路径盘内存在‘保留内存’跳过‘恢复盘内存’操作直接重启电脑?", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;
                         }
                         else
                         {
-                            MessageBoxResult dr = System.Windows.MessageBox.Show("" + ex.Message, "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            System.Windows.MessageBox.Show("" + ex.Message, "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                         }
 
                     }
@@ -270,7 +267,6 @@ namespace WLTServer.View
         private void WriteInWebConfig(IISModel Model)
         {
             InstallData installData = new InstallData();
-            DESEncrypt des = this.des;
             // Entries alternate between key and value: Server, uid and pwd, each followed by the
             // current SQL setting.
             string[] textGet = new string[6];
@@ -282,21 +278,21 @@ namespace WLTServer.View
             textGet[5] = PublicClass.SqlPwd;
             // The combined settings are encrypted with DES before being written to the site's
             // Web.config.
-            string str1 = str1 = des.Encrypt(NodeSelectHelper.SetComplex(textGet), @"YOUR_DES_KEY");
+            string str1 = des.Encrypt(NodeSelectHelper.SetComplex(textGet), @"YOUR_DES_KEY");
             try
             {
                 // A false return and an exception are both reported to the user; the caller
                 // continues either way.
                 if (PathHelper.ModifyWebConfigAboutDataBaseConfig(installData, Model.PhysicalPath, str1, PublicClass.SerVer) == false)
                 {
-                    MessageBoxResult dr = System.Windows.MessageBox.Show("数据库配置文件Web.Config配置失败，请手动修改!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    System.Windows.MessageBox.Show("数据库配置文件Web.Config配置失败，请手动修改!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
                 }
             }
             catch (Exception ex)
             {
                 LogHelper.WriteLogs("修改Web.Config失败", new string[] { "失败信息：", ex.Message });
-                MessageBoxResult dr = System.Windows.MessageBox.Show("数据库配置文件Web.Config配置失败，请手动修改!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                System.Windows.MessageBox.Show("数据库配置文件Web.Config配置失败，请手动修改!", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
         }
     }

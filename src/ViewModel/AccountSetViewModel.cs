@@ -40,7 +40,7 @@ namespace WLTServer.ViewModel
             // Initialize runs on a thread-pool task, so the constructor returns without
             // waiting, and anything it sets may not be ready when bindings first read this view
             // model.
-            Task task = Task.Factory.StartNew(() =>
+            Task.Factory.StartNew(() =>
                 {
 
                     Initialize();
@@ -187,8 +187,7 @@ namespace WLTServer.ViewModel
                 // The collection is replaced before the query, so an empty result or an exception
                 // leaves the list bound but empty.
                 AccountSetModels = new ObservableCollection<AccountSetModel>();
-                DataTable dt = new DataTable();
-                dt = SetIntercalate.GetAccountSetListData("", PublicClass.VirtualName, Convert.ToInt32(EnumStatus.Normal_Manger) == 0);
+                DataTable dt = SetIntercalate.GetAccountSetListData("", PublicClass.VirtualName, Convert.ToInt32(EnumStatus.Normal_Manger) == 0);
                 if (dt.Rows.Count > 0)
                 {
                     //异步
@@ -282,7 +281,7 @@ namespace WLTServer.ViewModel
             catch (Exception)
             {
                 // The URL is included so the user can open it by hand.
-                CustomMessageBoxResult msE = CustomMessageBox.Show("无法启动浏览器!" + url, CustomMessageBoxButton.OK, CustomMessageBoxIcon.Warning);
+                CustomMessageBox.Show("无法启动浏览器!" + url, CustomMessageBoxButton.OK, CustomMessageBoxIcon.Warning);
             }
         }
 
@@ -305,7 +304,7 @@ namespace WLTServer.ViewModel
                         {
                             using (var p = new System.Diagnostics.Process())
                             {
-                                p.StartInfo.FileName = "http://" + PublicClass.port.ToString() + "//Business/Login/Index.aspx";
+                                p.StartInfo.FileName = "http://" + PublicClass.port + "//Business/Login/Index.aspx";
                                 p.Start();
                             }
                         }
@@ -354,12 +353,10 @@ namespace WLTServer.ViewModel
 
                 IISModels.Add(item);
 
-                DataTable dt = new DataTable();
-
                 VirtualDirectoryHelper VD = new VirtualDirectoryHelper();
                 // The lookup key is "-1" followed by the server and product name. The returned
                 // table is decrypted before any column is read.
-                dt = DESEncrypt.DataTableDecrypt(VD.GetSitesList_Different("-1" + PublicClass.SqlServer + PublicClass.ProductName).Tables[0]);
+                DataTable dt = DESEncrypt.DataTableDecrypt(VD.GetSitesList_Different("-1" + PublicClass.SqlServer + PublicClass.ProductName).Tables[0]);
 
                 if (dt.Rows.Count > 0)
                 {
@@ -417,13 +414,12 @@ namespace WLTServer.ViewModel
         private void EditionNameCheck(AccountSetModel Model)
         {
             SetIntercalate SetIntercalate = new SetIntercalate();
-            DataTable dt = new DataTable();
             // SqlDbs is switched to the model's database before the lookup and is not restored
             // afterwards.
             WLTServer.Core.Helper.PublicClass.SqlDbs = Model.DataBaseName;
             // Null names become empty strings, and single quotes are doubled so a name containing
             // an apostrophe stays inside the SQL literal.
-            dt = SetIntercalate.gettestdata("select IISModelConfigName,IISModelSQLDBS,IISModelPageSize,IISModelSchedule,IISModelExchange,IISModelLogOn" +
+            DataTable dt = SetIntercalate.gettestdata("select IISModelConfigName,IISModelSQLDBS,IISModelPageSize,IISModelSchedule,IISModelExchange,IISModelLogOn" +
                 ",IISModelMonitor,IISModelOrderPrint from [IISModelConfig] with(nolock) where ProductName='" + (Model.StartAppFileName ?? "").Replace("'", "''") + "' and IISModelConfigName='" + (Model.EditionName ?? "").Replace("'", "''") + "'");
             if (dt.Rows.Count > 0)
             {
@@ -446,7 +442,7 @@ namespace WLTServer.ViewModel
             // The reserved id is refused before any configuration is written.
             if (AccountSetModel.CodingAppId == Convert.ToInt32(EnumStatus.Normal_Manger))
             {
-                MessageBoxResult res = System.Windows.MessageBox.Show("超级管理员预留!无法新增或修改,请洽咨询负责人!", "警告信息", MessageBoxButton.OK, MessageBoxImage.Warning);
+                System.Windows.MessageBox.Show("超级管理员预留!无法新增或修改,请洽咨询负责人!", "警告信息", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
             else
@@ -464,7 +460,7 @@ namespace WLTServer.ViewModel
                     if (intReturn == Convert.ToInt32(EnumStatus.OK))
                     {
 
-                        CustomMessageBoxResult msg = CustomMessageBox.Show("系统运行中!", CustomMessageBoxButton.OK, CustomMessageBoxIcon.Warning);
+                        CustomMessageBox.Show("系统运行中!", CustomMessageBoxButton.OK, CustomMessageBoxIcon.Warning);
                     }
                 }
                 else
