@@ -52,8 +52,12 @@ namespace WltIISManger
         {
             using (DirectoryEntry root = GetSiteRoot(siteName))
             {
-                DirectoryEntry old = root == null ? null : Find(root, virtualName);
-                if (root == null || (old != null && !string.Equals(old.Properties["Path"].Value as string, physicalPath, StringComparison.OrdinalIgnoreCase)))
+                if (root == null)
+                {
+                    return returnValue.假;
+                }
+                DirectoryEntry old = Find(root, virtualName);
+                if (old != null && !string.Equals(old.Properties["Path"].Value as string, physicalPath, StringComparison.OrdinalIgnoreCase))
                 {
                     return returnValue.假;
                 }
